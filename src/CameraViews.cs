@@ -15,8 +15,8 @@ namespace LiveForSpeed.InSim.Garnelin {
     public readonly CAM_VIEW Enumeration;
 
     public CameraViews(CAM_VIEW v) {
-      // CAM_VIEW.CAM_VIEW_FOLLOW_CAR
-      if (v == CAM_VIEW.CAM_VIEW_FOLLOW_CAR)
+      // CAM_VIEW.FOLLOW_CAR
+      if (v == CAM_VIEW.FOLLOW_CAR)
         this.IsFollowingCar = true;
       else
         this.IsFollowingCar = false;

@@ -263,7 +263,7 @@ namespace LiveForSpeed.InSim.Garnelin {
             public readonly byte[] Track;
             public readonly byte Weather;
             public readonly byte Wind;
-            public readonly byte Flags;
+            public readonly UInt16 Flags;
             public readonly int NumNodes;
             public readonly int Finish;
             public readonly int Split1;
@@ -272,7 +272,7 @@ namespace LiveForSpeed.InSim.Garnelin {
 
             /// <summary>
             /// NumNodes, Finish and the three splits are unsigned words widened to int, so each
-            /// lies in 0..65535. Byte 7 and byte 17 are skipped.
+            /// lies in 0..65535. Byte 7 is skipped, and Flags is the word at 16 and 17.
             /// </summary>
             public IS_RST(byte[] packet) {
                 ReqI       = Decoder.GetByte(packet, 2);
@@ -282,7 +282,7 @@ namespace LiveForSpeed.InSim.Garnelin {
                 Track      = Decoder.GetBytes(packet, 8, 6);
                 Weather    = Decoder.GetByte(packet, 14);
                 Wind       = Decoder.GetByte(packet, 15);
-                Flags      = Decoder.GetByte(packet, 16);
+                Flags      = Decoder.GetWord(packet, 16);
                 NumNodes   = Decoder.GetWord(packet, 18);
                 Finish     = Decoder.GetWord(packet, 20);
                 Split1     = Decoder.GetWord(packet, 22);

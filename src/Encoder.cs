@@ -39,7 +39,7 @@ namespace LiveForSpeed.InSim.Garnelin
             // Byte 0 holds the total packet size in bytes. Every builder here sets it from the
             // array length, so it stays correct if a size changes.
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_TINY;
+            packet[1] = (Byte)Enums.ISP.TINY;
             packet[2] = ReqI;
             packet[3] = SubT;
             return packet;
@@ -49,7 +49,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[8];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_SMALL;
+            packet[1] = (Byte)Enums.ISP.SMALL;
             packet[2] = ReqI;
             packet[3] = SubT;
             // BitConverter writes in the host's byte order, which is little-endian on the usual
@@ -62,7 +62,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[44];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_ISI;
+            packet[1] = (Byte)Enums.ISP.ISI;
             // Reads the counter property, so building this packet uses up one request ID.
             packet[2] = ReqI;
             packet[3] = 0; // Spare
@@ -87,7 +87,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[68];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_MST;
+            packet[1] = (Byte)Enums.ISP.MST;
             packet[2] = 0;
             packet[3] = 0; // Spare
             // Copies at most 63 bytes into offsets 4..66, so byte 67 always stays 0 and ends the
@@ -100,7 +100,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[100];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_MSX;
+            packet[1] = (Byte)Enums.ISP.MSX;
             packet[2] = 0;
             packet[3] = 0; // Spare
             // Copies at most 95 bytes, so the last byte (99) always stays 0.
@@ -112,7 +112,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[132];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_MSL;
+            packet[1] = (Byte)Enums.ISP.MSL;
             packet[2] = 0;
             packet[3] = Sound;
             // Copies at most 127 bytes, so the last byte (131) always stays 0.
@@ -124,7 +124,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[72];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_MTC;
+            packet[1] = (Byte)Enums.ISP.MTC;
             packet[2] = 0;
             packet[3] = 0; // Spare
             packet[4] = UCID;
@@ -140,7 +140,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[8];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_SCH;
+            packet[1] = (Byte)Enums.ISP.SCH;
             packet[2] = 0;
             packet[3] = 0; // Spare
             packet[4] = CharB;
@@ -154,7 +154,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[8];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_SFP;
+            packet[1] = (Byte)Enums.ISP.SFP;
             packet[2] = 0;
             packet[3] = 0; // Spare
             packet[4] = (Byte)(Flag % 256);
@@ -168,7 +168,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[8];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_SCC;
+            packet[1] = (Byte)Enums.ISP.SCC;
             packet[2] = 0;
             packet[3] = 0; // Spare
             packet[4] = ViewPLID;
@@ -186,7 +186,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[32];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_CPP;
+            packet[1] = (Byte)Enums.ISP.CPP;
             packet[2] = 0;
             packet[3] = 0; // Spare
             Array.Copy(BitConverter.GetBytes(Pos[0]), 0, packet, 4, 4);
@@ -213,7 +213,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[20];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_MOD;
+            packet[1] = (Byte)Enums.ISP.MOD;
             packet[2] = 0;
             packet[3] = 0; // Spare
             Array.Copy(BitConverter.GetBytes(Bits16), 0, packet, 4, 4);
@@ -227,7 +227,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[36];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_REO;
+            packet[1] = (Byte)Enums.ISP.REO;
             packet[2] = 0;
             packet[3] = (Byte)PLID.Length;
             // Copies at most 32 IDs into offsets 4..35, and any bytes not filled stay 0.
@@ -239,7 +239,7 @@ namespace LiveForSpeed.InSim.Garnelin
         {
             Byte[] packet = new Byte[8];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_BFN;
+            packet[1] = (Byte)Enums.ISP.BFN;
             packet[2] = 0; // Spare
             packet[3] = SubT;
             packet[4] = UCID;
@@ -259,7 +259,7 @@ namespace LiveForSpeed.InSim.Garnelin
             // size still fits in byte 0.
             Byte[] packet = new Byte[12 + Math.Min(240, TextLength)];
             packet[0] = (Byte)packet.Length;
-            packet[1] = (Byte)Enums.Packet.IS_BTN;
+            packet[1] = (Byte)Enums.ISP.BTN;
             // Uses up one request ID from the shared counter.
             packet[2] = ReqI;
             packet[3] = UCID;
@@ -280,93 +280,93 @@ namespace LiveForSpeed.InSim.Garnelin
         public static byte[] TINY_NONE()
         {
             // Passes a request ID of 0 instead of drawing one from the counter.
-            return IS_TINY(0, (Byte)Enums.Tiny.NONE);
+            return IS_TINY(0, (Byte)Enums.TINY.NONE);
         }
         public static byte[] TINY_VER()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.VER);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.VER);
         }
         public static byte[] TINY_CLOSE()
         {
-            return IS_TINY(0, (Byte)Enums.Tiny.CLOSE);
+            return IS_TINY(0, (Byte)Enums.TINY.CLOSE);
         }
         public static byte[] TINY_PING()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.PING);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.PING);
         }
         public static byte[] TINY_SCP()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.SCP);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.SCP);
         }
         public static byte[] TINY_SST()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.SST);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.SST);
         }
         public static byte[] TINY_GTH()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.GTH);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.GTH);
         }
         public static byte[] TINY_ISM()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.ISM);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.ISM);
         }
         public static byte[] TINY_NCN()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.NCN);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.NCN);
         }
         public static byte[] TINY_NPL()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.NPL);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.NPL);
         }
         public static byte[] TINY_RES()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.RES);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.RES);
         }
         public static byte[] TINY_NLP()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.NLP);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.NLP);
         }
         public static byte[] TINY_MCI()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.MCI);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.MCI);
         }
         public static byte[] TINY_REO()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.REO);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.REO);
         }
         public static byte[] TINY_RST()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.RST);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.RST);
         }
         public static byte[] TINY_AXI()
         {
-            return IS_TINY(ReqI, (Byte)Enums.Tiny.AXI);
+            return IS_TINY(ReqI, (Byte)Enums.TINY.AXI);
         }
         public static byte[] TINY_VTC()
         {
-            return IS_TINY(0, (Byte)Enums.Tiny.VTC);
+            return IS_TINY(0, (Byte)Enums.TINY.VTC);
         }
         public static byte[] SMALL_SSP(uint interval)
         {
             // Every SMALL_ helper passes a request ID of 0 and sends its argument as the 4-byte
             // value.
-            return IS_SMALL(0, (Byte)Enums.Small.SSP, interval);
+            return IS_SMALL(0, (Byte)Enums.SMALL.SSP, interval);
         }
         public static byte[] SMALL_SSG(uint interval)
         {
-            return IS_SMALL(0, (Byte)Enums.Small.SSG, interval);
+            return IS_SMALL(0, (Byte)Enums.SMALL.SSG, interval);
         }
         public static byte[] SMALL_TMS(uint stop)
         {
-            return IS_SMALL(0, (Byte)Enums.Small.TMS, stop);
+            return IS_SMALL(0, (Byte)Enums.SMALL.TMS, stop);
         }
         public static byte[] SMALL_STP(uint number)
         {
-            return IS_SMALL(0, (Byte)Enums.Small.STP, number);
+            return IS_SMALL(0, (Byte)Enums.SMALL.STP, number);
         }
         public static byte[] SMALL_NLI(uint interval)
         {
-            return IS_SMALL(0, (Byte)Enums.Small.NLI, interval);
+            return IS_SMALL(0, (Byte)Enums.SMALL.NLI, interval);
         }
     }
 }

@@ -239,22 +239,22 @@ namespace LiveForSpeed.InSim.Garnelin
         /// Seats are separate bits, so any combination can be true at once.
         /// </summary>
         public CarPassengers(Enums.PAS_SEAT p) {
-            if( (p & Enums.PAS_SEAT.FRONT) != 0)
+            if( (p & (Enums.PAS_SEAT.FRONT_FEMALE | Enums.PAS_SEAT.FRONT_MALE)) != 0)
                 this.IsInFront = true;
             else
                 this.IsInFront = false;
 
-            if ((p & Enums.PAS_SEAT.REAR_L) != 0)
+            if ((p & (Enums.PAS_SEAT.REAR_LEFT_FEMALE | Enums.PAS_SEAT.REAR_LEFT_MALE)) != 0)
                 this.IsInRearLeft = true;
             else
                 this.IsInRearLeft = false;
 
-            if ((p & Enums.PAS_SEAT.REAR_M) != 0)
+            if ((p & (Enums.PAS_SEAT.REAR_MIDDLE_FEMALE | Enums.PAS_SEAT.REAR_MIDDLE_MALE)) != 0)
                 this.IsInRearMiddle = true;
             else
                 this.IsInRearMiddle = false;
 
-            if ((p & Enums.PAS_SEAT.REAR_R) != 0)
+            if ((p & (Enums.PAS_SEAT.REAR_RIGHT_FEMALE | Enums.PAS_SEAT.REAR_RIGHT_MALE)) != 0)
                 this.IsInRearRight = true;
             else
                 this.IsInRearRight = false;
@@ -293,7 +293,7 @@ namespace LiveForSpeed.InSim.Garnelin
     }
 
     /// <summary>
-    /// NoWork is true only when the whole value equals NONE. The other bools test single bits, so
+    /// NoWork is true only when the whole value equals NOTHING. The other bools test single bits, so
     /// several kinds of work can be true together.
     /// </summary>
     public struct PitWork {
@@ -311,7 +311,7 @@ namespace LiveForSpeed.InSim.Garnelin
 
 
         public PitWork(Enums.PIT_WORK w) {
-            if (w == Enums.PIT_WORK.NONE)
+            if (w == Enums.PIT_WORK.NOTHING)
                 this.NoWork = true;
             else
                 this.NoWork = false;
@@ -321,22 +321,22 @@ namespace LiveForSpeed.InSim.Garnelin
             else
                 this.PitStop = false;
 
-            if ((w & Enums.PIT_WORK.REPAIR_FRONT) != 0)
+            if ((w & Enums.PIT_WORK.DAMAGE_FRONT) != 0)
                 this.FrontDamage = true;
             else
                 this.FrontDamage = false;
 
-            if ((w & Enums.PIT_WORK.CHANGE_FRONT) != 0)
+            if ((w & Enums.PIT_WORK.WHEELS_FRONT) != 0)
                 this.FrontWheels = true;
             else
                 this.FrontWheels = false;
 
-            if ((w & Enums.PIT_WORK.REPAIR_REAR) != 0)
+            if ((w & Enums.PIT_WORK.DAMAGE_REAR) != 0)
                 this.RearDamage = true;
             else
                 this.RearDamage = false;
 
-            if ((w & Enums.PIT_WORK.CHANGE_REAR) != 0)
+            if ((w & Enums.PIT_WORK.WHEELS_REAR) != 0)
                 this.RearWheels = true;
             else
                 this.RearWheels = false;
@@ -465,10 +465,10 @@ namespace LiveForSpeed.InSim.Garnelin
         
 
         /// <summary>
-        /// IsCancelled maps from VOTE_TYPE.NONE.
+        /// IsCancelled maps from VOTE_TYPE.CANCEL.
         /// </summary>
         public VotesRaised(Enums.VOTE_TYPE v) {
-            if(v == Enums.VOTE_TYPE.NONE)
+            if(v == Enums.VOTE_TYPE.CANCEL)
                 this.IsCancelled = true;
             else
                 this.IsCancelled = false;

@@ -49,7 +49,7 @@ namespace LiveForSpeed.InSim.Garnelin
     /// Protocol enumerations. The numeric values must equal the wire values, so none may be
     /// renumbered.
     /// </summary>
-    public static class Enums
+    namespace Enums
     {
         /// <summary>
         /// Values 16 and 32 match BACK_LIGHT and BACK_DARK in BTN_STYLE, so they can be combined

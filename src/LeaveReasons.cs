@@ -16,8 +16,8 @@ namespace LiveForSpeed.InSim.Garnelin {
     public readonly string Description;
 
     public LeaveReasons(PLY_LEAVE l) {
-      // PLY_LEAVE.PLY_LEAVE_DISCONNECTED
-      if (l == PLY_LEAVE.PLY_LEAVE_DISCONNECTED)
+      // PLY_LEAVE.DISCONNECTED
+      if (l == PLY_LEAVE.DISCONNECTED)
         this.IsDisconnected = true;
       else
         this.IsDisconnected = false;

@@ -13,8 +13,8 @@ namespace LiveForSpeed.InSim.Garnelin {
     public readonly PIT_REASON Enumeration;
 
     public PitlaneReasons(PIT_REASON p) {
-      // PIT_REASON.PIT_REASON_EXIT
-      if (p == PIT_REASON.PIT_REASON_EXIT)
+      // PIT_REASON.EXIT
+      if (p == PIT_REASON.EXIT)
         this.IsExiting = true;
       else
         this.IsExiting = false;

@@ -13,8 +13,8 @@ namespace LiveForSpeed.InSim.Garnelin {
     public readonly string Description;
 
     public RaceTypes(RACE_TYPE t) {
-      // RACE_TYPE.RACE_TYPE_NO_RACE
-      if (t == RACE_TYPE.RACE_TYPE_NO_RACE)
+      // RACE_TYPE.NO_RACE
+      if (t == RACE_TYPE.NO_RACE)
         this.IsNoRace = true;
       else
         this.IsNoRace = false;

@@ -2,10 +2,10 @@ using LiveForSpeed.InSim.Garnelin.Enums;
 
 namespace LiveForSpeed.InSim.Garnelin {
   /// <summary>
-  /// The default STA_WIND value is STA_WIND_NONE, so an unset wind reads as "No Wind".
+  /// The default STA_WIND value is NONE, so an unset wind reads as "No Wind".
   /// </summary>
   public struct WindStates {
-    public readonly bool IsNone; // STA_WIND_NONE=0, (no wind)
+    public readonly bool IsNone; // STA_WIND.NONE=0, (no wind)
     public readonly bool IsWeak; // STA_WIND.WEAK (weak wind)
     public readonly bool IsStrong; // STA_WIND.STRONG (strong wind)
     public readonly STA_WIND Enumeration;
@@ -16,7 +16,7 @@ namespace LiveForSpeed.InSim.Garnelin {
     /// value outside the three.
     /// </summary>
     public WindStates(STA_WIND w) {
-      if (w == STA_WIND.STA_WIND_NONE)
+      if (w == STA_WIND.NONE)
         this.IsNone = true;
       else
         this.IsNone = false;
@@ -49,7 +49,7 @@ namespace LiveForSpeed.InSim.Garnelin {
   /// Description per track.
   /// </summary>
   public struct WeatherStates {
-    public readonly bool IsType1; // STA_WEATHER_0=0,
+    public readonly bool IsType1; // STA_WEATHER.TYPE1=0,
     public readonly bool IsType2; // STA_WEATHER.TYPE2
     public readonly bool IsType3; // STA_WEATHER.TYPE3
     public readonly STA_WEATHER Enumeration;
@@ -60,7 +60,7 @@ namespace LiveForSpeed.InSim.Garnelin {
     /// Description is set.
     /// </summary>
     public WeatherStates(STA_WEATHER w, string t) {
-      if (w == STA_WEATHER.STA_WEATHER_0)
+      if (w == STA_WEATHER.TYPE1)
         this.IsType1 = true;
       else
         this.IsType1 = false;
