@@ -19,6 +19,14 @@ namespace LiveForSpeed.InSim.Garnelin
 		private static string pages = "LEBGCTJSKH";
 	
 		///	<summary>
+		///	Fills the encodings table once, before any thread can use it.
+		///	</summary>
+		static Strings()
+		{
+			InitEncodings();
+		}
+
+		///	<summary>
 		///	Initializes all encodings.
 		///	</summary>
 		private static void InitEncodings()
@@ -55,9 +63,8 @@ namespace LiveForSpeed.InSim.Garnelin
 		///	<returns>String containing 1-byte based string.</returns>
 		public static string GetRawString( byte[] pack )
 		{
-			// Lazy setup keyed on an empty table. Nothing locks it, so two first calls on
-			// different threads could both run InitEncodings, and the second Add of 'L' would
-			// throw.
+			// The static constructor has filled the table already, so two first calls on
+			// different threads cannot both run InitEncodings.
 			if( encs.Count == 0 )
 			{
 				InitEncodings();
@@ -340,10 +347,11 @@ namespace LiveForSpeed.InSim.Garnelin
 
 			//	No need to replace ^9/x?/c? since they don't interfere with regular chars in a string
 			StringBuilder sb = new StringBuilder( lts );
-			// "^^" is replaced last, so an escaped caret followed by a code letter (for example
-			// "^^l") becomes "^l". This is the reverse of CharsStandardToLFS, which doubles carets
-			// first.
-			sb = sb.Replace( "^l", "<" ).
+			// "^^" is set aside first and turned into "^" last, so an escaped caret followed by a
+			// code letter (for example "^^l") becomes "^l". This is the reverse of
+			// CharsStandardToLFS, which doubles carets first.
+			sb = sb.Replace( "^^", "\0" ).
+					Replace( "^l", "<" ).
 					Replace( "^r", ">" ).
 					Replace( "^v", "|" ).
 					Replace( "^s", "/" ).
@@ -353,7 +361,7 @@ namespace LiveForSpeed.InSim.Garnelin
 					Replace( "^c", ":" ).
 					Replace( "^t", "\"" ).
 					Replace( "^h", "#" ).
-					Replace( "^^", "^" );
+					Replace( "\0", "^" );
 			return sb.ToString();
 		}
 

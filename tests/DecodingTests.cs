@@ -71,35 +71,56 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
         }
 
         [Fact]
-        public void RaceStartReadsHostFlagsAsAWord()
+        public void MessageTextStartIsClampedToTheMessage()
         {
-            byte[] rst = Packets.Text(Packets.Make(28, Enums.ISP.RST), 8, "FE1");
-            Packets.Put(rst, 16, (int)(Enums.HOST_FLAGS.CAN_VOTE | Enums.HOST_FLAGS.MUST_USE_COCKPIT | Enums.HOST_FLAGS.CAN_CRUISE), 2);
-            Packets.Put(rst, 18, 400, 2);
-            Event.RaceStart start = new Event.RaceStart(rst);
-            Assert.True(start.HostFlag.CanVote);
-            Assert.True(start.HostFlag.MustUseCockpitView);
-            Assert.True(start.HostFlag.CanCruise);
-            Assert.False(start.HostFlag.CanResetCar);
-            Assert.Equal(400, start.NumNodes);
+            byte[] mso = Packets.Text(Packets.Make(136, Enums.ISP.MSO), 8, "text");
+            mso[7] = 200;
+            Event.Message message = new Event.Message(mso);
+            Assert.Equal(128, message.TextStart);
+            Assert.Equal("text", message.MessageFull);
+            Assert.Equal("", message.MessageText);
         }
 
         [Fact]
-        public void EncoderWritesSizeAndTypeBytes()
+        public void NodeAndCarCountsAreCappedByThePacketLength()
         {
-            byte[] tiny = Encoder.TINY_PING();
-            Assert.Equal(new byte[] { 4, (byte)Enums.ISP.TINY }, new[] { tiny[0], tiny[1] });
-            Assert.Equal((byte)Enums.TINY.PING, tiny[3]);
-            Assert.NotEqual(0, tiny[2]);
+            byte[] nlp = Packets.Make(16, Enums.ISP.NLP);
+            nlp[3] = 5;
+            Assert.Equal(2, new Event.NodeLap(nlp).CarInfo.Length);
+            byte[] mci = Packets.Make(40, Enums.ISP.MCI);
+            mci[3] = 3;
+            Assert.Equal(1, new Event.MultiCar(mci).NumCars);
+        }
 
-            byte[] small = Encoder.SMALL_SSG(500);
-            Assert.Equal(new byte[] { 8, (byte)Enums.ISP.SMALL, 0, (byte)Enums.SMALL.SSG, 244, 1, 0, 0 }, small);
+        [Fact]
+        public void RaceLapsAndHoursShareOneByte()
+        {
+            Assert.Equal(new[] { 57, 0 }, new[] { Helpers.GetRaceLaps(57), Helpers.GetRaceHours(57) });
+            Assert.Equal(new[] { 1000, 0 }, new[] { Helpers.GetRaceLaps(190), Helpers.GetRaceHours(190) });
+            Assert.Equal(new[] { 0, 1 }, new[] { Helpers.GetRaceLaps(191), Helpers.GetRaceHours(191) });
+        }
 
-            byte[] isi = Encoder.IS_ISI(29999, 40, (byte)'!', 100, new byte[] { 112 }, new byte[] { 110 });
-            Assert.Equal(44, isi.Length);
-            Assert.Equal(new byte[] { 44, (byte)Enums.ISP.ISI }, new[] { isi[0], isi[1] });
-            Assert.Equal(new byte[] { 47, 117, 40, 0, 0, 33, 100, 0, 112 }, new[] { isi[4], isi[5], isi[6], isi[7], isi[8], isi[9], isi[10], isi[11], isi[12] });
-            Assert.Equal(110, isi[28]);
+        [Fact]
+        public void WeatherDependsOnTheTrack()
+        {
+            Assert.Equal("Cloudy Morning", new WeatherStates(Enums.STA_WEATHER.TYPE3, "KY2").Description);
+            Assert.Equal("Overcast Dusk", new WeatherStates(Enums.STA_WEATHER.TYPE3, "FE1").Description);
+            Assert.Equal("Unknown Weather", new WeatherStates(Enums.STA_WEATHER.TYPE3, "AS1").Description);
+            Assert.Equal("Unknown Weather", new WeatherStates(Enums.STA_WEATHER.TYPE1, "XX1").Description);
+        }
+
+        [Fact]
+        public void UnservedStopsDisqualify()
+        {
+            Assert.True(new ResultsConfirmed(Enums.RES_CONF.CONFIRMED | Enums.RES_CONF.PENALTY_DT).IsDisqualified);
+            Assert.True(new ResultsConfirmed(Enums.RES_CONF.CONFIRMED | Enums.RES_CONF.PENALTY_SG).IsDisqualified);
+        }
+
+        [Fact]
+        public void OutGaugeWithoutIdAndOutSimWithId()
+        {
+            Assert.Equal(0, new Event.OutGaugeData(Packets.Put(new byte[92], 88, 5, 4)).PacketID);
+            Assert.Equal(5, new Event.OutSimData(Packets.Put(new byte[68], 64, 5, 4)).PacketID);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using LiveForSpeed.InSim.Garnelin;
 
 namespace LiveForSpeed.InSim.Garnelin.Tests
@@ -21,11 +20,11 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
         }
 
         /// <summary>
-        /// Writes plain ASCII text at the offset.
+        /// Writes text at the offset, a byte for each char.
         /// </summary>
         public static byte[] Text(byte[] p, int offset, string text)
         {
-            Encoding.ASCII.GetBytes(text).CopyTo(p, offset);
+            for (int i = 0; i < text.Length; i++) p[offset + i] = (byte)text[i];
             return p;
         }
 
