@@ -186,27 +186,24 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
         {
             using (Session s = new Session().Open())
             {
-                var requests = new Tuple<Func<Connection, byte>, Enums.TINY>[]
-                {
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetVersion(), Enums.TINY.VER),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetState(), Enums.TINY.SST),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetCamera(), Enums.TINY.SCP),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetRaceTime(), Enums.TINY.GTH),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetMultiInfo(), Enums.TINY.ISM),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetConnections(), Enums.TINY.NCN),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetPlayers(), Enums.TINY.NPL),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetResults(), Enums.TINY.RES),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetNodeLap(), Enums.TINY.NLP),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetMutiCar(), Enums.TINY.MCI),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetOrder(), Enums.TINY.REO),
-                    Tuple.Create<Func<Connection, byte>, Enums.TINY>(c => c.GetRaceStart(), Enums.TINY.RST),
-                };
-                foreach (var request in requests) request.Item1(s.Conn);
+                s.Conn.GetVersion();
+                s.Conn.GetState();
+                s.Conn.GetCamera();
+                s.Conn.GetRaceTime();
+                s.Conn.GetMultiInfo();
+                s.Conn.GetConnections();
+                s.Conn.GetPlayers();
+                s.Conn.GetResults();
+                s.Conn.GetNodeLap();
+                s.Conn.GetMutiCar();
+                s.Conn.GetOrder();
+                s.Conn.GetRaceStart();
                 s.Conn.CancelVote();
 
-                foreach (var request in requests)
+                foreach (Enums.TINY request in new[] { Enums.TINY.VER, Enums.TINY.SST, Enums.TINY.SCP, Enums.TINY.GTH, Enums.TINY.ISM, Enums.TINY.NCN,
+                    Enums.TINY.NPL, Enums.TINY.RES, Enums.TINY.NLP, Enums.TINY.MCI, Enums.TINY.REO, Enums.TINY.RST })
                 {
-                    byte[] tiny = s.Received(Enums.ISP.TINY, (int)request.Item2);
+                    byte[] tiny = s.Received(Enums.ISP.TINY, (int)request);
                     Assert.Equal(4, tiny[0]);
                     Assert.NotEqual(0, tiny[2]);
                 }
