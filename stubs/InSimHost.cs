@@ -56,7 +56,8 @@ namespace LiveForSpeed.InSim.Garnelin.Stubs
         public void Send(byte[] packet)
         {
             Socket c = client;
-            if (c != null) c.Send(packet);
+            // One packet at a time, since answers go out from the reading thread too.
+            if (c != null) lock (listener) c.Send(packet);
         }
 
         /// <summary>
