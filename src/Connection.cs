@@ -217,21 +217,20 @@ namespace LiveForSpeed.InSim.Garnelin
     /// <returns></returns>
     public bool ConnectionTest(/* TCP */ string hostName, int hostPort)
     {
+      // Own socket and endpoint, so an open connection and its host settings are left alone
+      Socket test = null;
       try
       {
-        this.connHost = hostName;
-        this.connTcpPort = hostPort;
+        EndPoint testEnd = new IPEndPoint(IPAddress.Parse(hostName), hostPort);
+        test = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        test.ReceiveTimeout = 2000;
+        test.Blocking = true;
 
-        tco = new IPEndPoint(IPAddress.Parse(connHost), connTcpPort);
-        tcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-        tcp.ReceiveTimeout = 2000;
-        tcp.Blocking = true;
-
-        tcp.Connect(tco);
-        tcp.Close();
+        test.Connect(testEnd);
         return true;
       }
       catch { return false; }
+      finally { if (test != null) test.Close(); }
     }
 
 
@@ -316,6 +315,9 @@ namespace LiveForSpeed.InSim.Garnelin
 
           Byte[] recv = new Byte[256];
           int size = tcp.Receive(recv);
+          // The answer may arrive in several segments too: read on until it is whole
+          for (int part = size; part > 0 && size < recv[0]; size += part)
+            part = tcp.Receive(recv, size, recv[0] - size, SocketFlags.None);
           if (size == 20)
           {
             System.Array.Resize(ref recv, size);
@@ -354,6 +356,9 @@ namespace LiveForSpeed.InSim.Garnelin
         }
         catch (Exception e)
         {
+          // Release the sockets, so that the UDP port is free for the next attempt
+          if (tcp != null) tcp.Close();
+          if (udp != null) udp.Close();
           // Retry connection
           if (a < attempts - 1)
           {
@@ -453,7 +458,7 @@ namespace LiveForSpeed.InSim.Garnelin
 
             if (connUdpPort > 0)
             {
-              udo = new IPEndPoint(IPAddress.Loopback, connUdpPort);
+              udo = new IPEndPoint(IPAddress.Any, connUdpPort);
               udp.Close();
               udp = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
               udp.ReceiveTimeout = 1000;
@@ -487,10 +492,9 @@ namespace LiveForSpeed.InSim.Garnelin
       lock (packs)
       {
         packs.Enqueue(pack);
+        bytesWritten += pack.Length;
+        packetsWritten++;
       }
-
-      bytesWritten += pack.Length;
-      packetsWritten++;
       return pack[2];
     }
     /// <summary>
@@ -564,6 +568,9 @@ namespace LiveForSpeed.InSim.Garnelin
         tcp.Receive(pack, 1, SocketFlags.None);
         if (pack[0] == 0) { isError = true; return new byte[0]; }
         int size = tcp.Receive(pack, 1, pack[0] - 1, SocketFlags.None);
+        // A packet may arrive in several segments: read on until it is whole or the stream ends
+        for (int part = size; part > 0 && size < pack[0] - 1; size += part)
+          part = tcp.Receive(pack, 1 + size, pack[0] - 1 - size, SocketFlags.None);
         Array.Resize(ref pack, size + 1);
 
         bytesReadTCP += pack.Length;

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using LiveForSpeed.InSim.Garnelin;
 using Xunit;
@@ -36,7 +37,29 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
                 Assert.Equal("secret", Strings.GetString(Decoder.GetBytes(isi, 12, 16)));
                 Assert.Equal("garnelin", Strings.GetString(Decoder.GetBytes(isi, 28, 16)));
                 Assert.Equal(isi[2], version.Response);
+
+                // Testing the host meanwhile leaves the open connection working.
+                Assert.True(s.Conn.ConnectionTest("127.0.0.1", s.Port));
+                s.Conn.GetVersion();
+                s.Received(Enums.ISP.TINY, (int)Enums.TINY.VER);
             }
+
+            // A version that arrives in two segments still opens the connection.
+            TcpListener split = new TcpListener(IPAddress.Loopback, 0);
+            split.Start();
+            Task<Socket> host = Task.Run(() =>
+            {
+                Socket peer = split.AcceptSocket();
+                peer.Send(new byte[] { 20, (byte)Enums.ISP.VER, 1, 0 });
+                Thread.Sleep(200);
+                peer.Send(new byte[16]);
+                return peer;
+            });
+            Connection other = new Connection();
+            Assert.True(other.ConnectionOpen("127.0.0.1", ((IPEndPoint)split.LocalEndpoint).Port, "", "tests", 0, false));
+            other.ConnectionClose();
+            host.Result.Close();
+            split.Stop();
         }
 
         [Fact]
@@ -61,6 +84,14 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
             Connection conn = new Connection();
             Assert.False(conn.ConnectionOpen("127.0.0.1", ((IPEndPoint)silent.LocalEndpoint).Port, "", "tests", 0, false));
             Assert.False(conn.IsActive);
+            // The failed open closed its socket: the host reads the handshake, then the end of the stream.
+            using (Socket peer = silent.AcceptSocket())
+            {
+                peer.ReceiveTimeout = 2000;
+                int got = 0, n;
+                while ((n = peer.Receive(new byte[256])) > 0) got += n;
+                Assert.Equal(44, got);
+            }
             silent.Stop();
 
             int closed = Session.FreePort();
@@ -162,7 +193,10 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
                 s.Conn.onRaceTime += (c, e) => time.TrySetResult(true);
                 s.Conn.SendTyped("one");
                 s.Conn.SendExtended("two");
-                s.Host.Send(new byte[] { 8, (byte)Enums.ISP.SMALL, 0, (byte)Enums.SMALL.RTP, 1, 0, 0, 0 });
+                // A packet that arrives in two segments is still read as one.
+                s.Host.Send(new byte[] { 8, (byte)Enums.ISP.SMALL, 0 });
+                Thread.Sleep(200);
+                s.Host.Send(new byte[] { (byte)Enums.SMALL.RTP, 1, 0, 0, 0 });
                 Session.Wait(time);
                 s.Received(Enums.ISP.MSX);
 
@@ -171,6 +205,12 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
                 Assert.Equal(8, s.Conn.BytesReadTCP);
                 Assert.Equal(1, s.Conn.PacketsRead);
                 Assert.InRange(s.Conn.RunTime, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+
+                // Packets queued from several threads at once are all counted; the slow sender
+                // keeps its own keep-alive out of the count.
+                s.Conn.SendDelay = 100;
+                Parallel.For(0, 4, t => { for (int i = 0; i < 20000; i++) s.Conn.KeepAlive(); });
+                Assert.Equal(2 + 80000, s.Conn.PacketsWritten);
             }
         }
     }
