@@ -69,14 +69,14 @@ namespace LiveForSpeed.InSim.Garnelin {
 			PlayerID = Decoder.GetByte(cc, 0);
 			// Byte 2 is never read; steering starts at byte 3.
 			CarInfo = new CarInfo((Enums.CAR_STATE)Decoder.GetByte(cc, 1));
-			Steer = Decoder.GetByte(cc, 3);
-			// Throttle keeps the high nibble unshifted, so its values step by 16 (0, 16, ... 240),
-			// while Brake keeps the low nibble (0-15); the two fields are on different scales.
-			Throttle = Decoder.GetByte(cc, 4) & 0xf0;
+			Steer = (sbyte)Decoder.GetByte(cc, 3);
+			// Throttle is the high nibble shifted down and Brake the low nibble, so both lie in
+			// 0-15 on the same scale.
+			Throttle = (Decoder.GetByte(cc, 4) & 0xf0) >> 4;
 			Brake = Decoder.GetByte(cc, 4) & 0x0f;
 			// Clutch and HandBrake share byte 5 the same way as throttle and brake share byte 4:
-			// clutch unshifted in the high nibble, handbrake in the low one.
-			Clutch = Decoder.GetByte(cc, 5) & 0xf0;
+			// clutch in the high nibble, shifted down, handbrake in the low one.
+			Clutch = (Decoder.GetByte(cc, 5) & 0xf0) >> 4;
 			HandBrake = Decoder.GetByte(cc, 5) & 0x0f;
 			// Gear is the high nibble of byte 6, giving 0-15; the value 15 is mapped to -1 for
 			// reverse.
@@ -86,8 +86,8 @@ namespace LiveForSpeed.InSim.Garnelin {
 			Speed = Decoder.GetByte(cc, 7);
 			Direction = Decoder.GetByte(cc, 8);
 			Heading = Decoder.GetByte(cc, 9);
-			AccelForward = Decoder.GetByte(cc, 10);
-			AccelRight = Decoder.GetByte(cc, 11);
+			AccelForward = (sbyte)Decoder.GetByte(cc, 10);
+			AccelRight = (sbyte)Decoder.GetByte(cc, 11);
 			// Byte offsets give a 16-byte minimum length for cc, with X at 12-13 and Y at 14-15.
 			X = Decoder.GetShort(cc, 12) / 16.0f;
 			Y = Decoder.GetShort(cc, 14) / 16.0f;
