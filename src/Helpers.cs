@@ -34,8 +34,9 @@ namespace LiveForSpeed.InSim.Garnelin {
       remove { _onGarnelinStaticMessage -= value; }
     }
     /// <summary>
-    /// Nothing happens when no handler is attached; each handler gets the same string.
+    /// Nothing happens when no handler is attached; each handler gets the same string. The handler
+    /// list is read once, so a handler removed on another thread meanwhile can't make it null.
     /// </summary>
-    public static void OnGarnelinStaticMessage(string e) { if (_onGarnelinStaticMessage != null) _onGarnelinStaticMessage(e); }
+    public static void OnGarnelinStaticMessage(string e) { GarnelinStaticMessageHandler h = _onGarnelinStaticMessage; if (h != null) h(e); }
   }
 }

@@ -173,10 +173,10 @@ namespace LiveForSpeed.InSim.Garnelin
 						// Exception fallback reports the unknown bytes. At most four are printed,
 						// and the checks on Length keep the indexes in range.
 						Helpers.OnGarnelinStaticMessage( "GARNELIN WARNING : Unknown bytes to decode - " + e.BytesUnknown[0] + ( ( e.BytesUnknown.Length > 1 ) ? " " + e.BytesUnknown[1] : "" ) + ( ( e.BytesUnknown.Length > 2 ) ? " " + e.BytesUnknown[2] : "" ) + ( ( e.BytesUnknown.Length > 3 ) ? " " + e.BytesUnknown[3] : "" ) );
+						// The valid text before the bad bytes is kept, one '?' stands in for them,
+						// and decoding resumes just after them inside the same segment.
+						str.Append( curenc.GetChars( pack, curpos, e.Index ) );
 						str.Append( '?' );
-						// One '?' stands in for the bad bytes, and decoding resumes just after
-						// them inside the same segment. The valid text before them in that chunk
-						// is not appended.
 						curpos += e.Index + e.BytesUnknown.Length;
 						i = curpos - 1;
 					}
