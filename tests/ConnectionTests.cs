@@ -47,18 +47,19 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
             // A version that arrives in two segments still opens the connection.
             TcpListener split = new TcpListener(IPAddress.Loopback, 0);
             split.Start();
-            Task<Socket> host = Task.Run(() =>
+            Task.Run(() =>
             {
-                Socket peer = split.AcceptSocket();
-                peer.Send(new byte[] { 20, (byte)Enums.ISP.VER, 1, 0 });
-                Thread.Sleep(200);
-                peer.Send(new byte[16]);
-                return peer;
+                using (Socket peer = split.AcceptSocket())
+                {
+                    peer.Send(new byte[] { 20, (byte)Enums.ISP.VER, 1, 0 });
+                    Thread.Sleep(200);
+                    peer.Send(new byte[16]);
+                    while (peer.Receive(new byte[256]) > 0) { }
+                }
             });
             Connection other = new Connection();
             Assert.True(other.ConnectionOpen("127.0.0.1", ((IPEndPoint)split.LocalEndpoint).Port, "", "tests", 0, false));
             other.ConnectionClose();
-            host.Result.Close();
             split.Stop();
         }
 
