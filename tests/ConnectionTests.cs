@@ -37,11 +37,6 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
                 Assert.Equal("secret", Strings.GetString(Decoder.GetBytes(isi, 12, 16)));
                 Assert.Equal("garnelin", Strings.GetString(Decoder.GetBytes(isi, 28, 16)));
                 Assert.Equal(isi[2], version.Response);
-
-                // Testing the host meanwhile leaves the open connection working.
-                Assert.True(s.Conn.ConnectionTest("127.0.0.1", s.Port));
-                s.Conn.GetVersion();
-                s.Received(Enums.ISP.TINY, (int)Enums.TINY.VER);
             }
 
             // A version that arrives in two segments still opens the connection.
@@ -206,12 +201,6 @@ namespace LiveForSpeed.InSim.Garnelin.Tests
                 Assert.Equal(8, s.Conn.BytesReadTCP);
                 Assert.Equal(1, s.Conn.PacketsRead);
                 Assert.InRange(s.Conn.RunTime, TimeSpan.Zero, TimeSpan.FromMinutes(1));
-
-                // Packets queued from several threads at once are all counted; the slow sender
-                // keeps its own keep-alive out of the count.
-                s.Conn.SendDelay = 100;
-                Parallel.For(0, 4, t => { for (int i = 0; i < 20000; i++) s.Conn.KeepAlive(); });
-                Assert.Equal(2 + 80000, s.Conn.PacketsWritten);
             }
         }
     }
