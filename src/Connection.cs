@@ -673,7 +673,7 @@ namespace LiveForSpeed.InSim.Garnelin
     }
     /*** onConnectionOpen event ***/
     public event ConnectionOpenHandler onConnectionOpen;
-    protected virtual void OnConnectionOpen(LiveForSpeed.InSim.Garnelin.Event.ServerVersion e)
+    protected virtual void OnConnectionOpen(Event.ServerVersion e)
     {
       if (this.onConnectionOpen != null) onConnectionOpen(this, e);
     }
@@ -691,7 +691,7 @@ namespace LiveForSpeed.InSim.Garnelin
     }
     /*** ServerVersion event ***/
     public event ServerVersionHandler onServerVersion;
-    protected virtual void OnServerVersion(LiveForSpeed.InSim.Garnelin.Event.ServerVersion e)
+    protected virtual void OnServerVersion(Event.ServerVersion e)
     {
       if (onServerVersion != null) onServerVersion(this, e);
     }
@@ -703,79 +703,79 @@ namespace LiveForSpeed.InSim.Garnelin
     }
     /*** MultiInfo event ***/
     public event MultiInfoHandler onMultiInfo;
-    protected virtual void OnMultiInfo(LiveForSpeed.InSim.Garnelin.Event.MultiInfo e)
+    protected virtual void OnMultiInfo(Event.MultiInfo e)
     {
       if (onMultiInfo != null) onMultiInfo(this, e);
     }
     /*** MultiCar event ***/
     public event MultiCarHandler onMultiCar;
-    protected virtual void OnMultiCar(LiveForSpeed.InSim.Garnelin.Event.MultiCar e)
+    protected virtual void OnMultiCar(Event.MultiCar e)
     {
       if (onMultiCar != null) onMultiCar(this, e);
     }
     /*** NodeLap event ***/
     public event NodeLapHandler onNodeLap;
-    protected virtual void OnNodeLap(LiveForSpeed.InSim.Garnelin.Event.NodeLap e)
+    protected virtual void OnNodeLap(Event.NodeLap e)
     {
       if (onNodeLap != null) onNodeLap(this, e);
     }
     /*** NewConnection event ***/
     public event NewConnectionHandler onNewConnection;
-    protected virtual void OnNewConnection(LiveForSpeed.InSim.Garnelin.Event.NewConnection e)
+    protected virtual void OnNewConnection(Event.NewConnection e)
     {
       if (onNewConnection != null) onNewConnection(this, e);
     }
     /*** RaceStart event ***/
     public event RaceStartHandler onRaceStart;
-    protected virtual void OnRaceStart(LiveForSpeed.InSim.Garnelin.Event.RaceStart e)
+    protected virtual void OnRaceStart(Event.RaceStart e)
     {
       if (onRaceStart != null) onRaceStart(this, e);
     }
     /*** NewPlayer event ***/
     public event NewPlayerHandler onNewPlayer;
-    protected virtual void OnNewPlayer(LiveForSpeed.InSim.Garnelin.Event.NewPlayer e)
+    protected virtual void OnNewPlayer(Event.NewPlayer e)
     {
       if (onNewPlayer != null) onNewPlayer(this, e);
     }
     /*** ConnectionLeave event ***/
     public event ConnectionLeaveHandler onConnectionLeave;
-    protected virtual void OnConnectionLeave(LiveForSpeed.InSim.Garnelin.Event.ConnectionLeave e)
+    protected virtual void OnConnectionLeave(Event.ConnectionLeave e)
     {
       if (onConnectionLeave != null) onConnectionLeave(this, e);
     }
     /*** PlayerLeave event ***/
     public event PlayerLeaveHandler onPlayerLeave;
-    protected virtual void OnPlayerLeave(LiveForSpeed.InSim.Garnelin.Event.PlayerLeave e)
+    protected virtual void OnPlayerLeave(Event.PlayerLeave e)
     {
       if (onPlayerLeave != null) onPlayerLeave(this, e);
     }
     /*** PlayerPits event ***/
     public event PlayerPitsHandler onPlayerPits;
-    protected virtual void OnPlayerPits(LiveForSpeed.InSim.Garnelin.Event.PlayerPits e)
+    protected virtual void OnPlayerPits(Event.PlayerPits e)
     {
       if (onPlayerPits != null) onPlayerPits(this, e);
     }
     /*** ServerState event ***/
     public event ServerStateHandler onServerState;
-    protected virtual void OnServerState(LiveForSpeed.InSim.Garnelin.Event.ServerState e)
+    protected virtual void OnServerState(Event.ServerState e)
     {
       if (onServerState != null) onServerState(this, e);
     }
     /*** InSimInfo event ***/
     public event InSimInfoHandler onInSimInfo;
-    protected virtual void OnInSimInfo(LiveForSpeed.InSim.Garnelin.Event.InSimInfo e)
+    protected virtual void OnInSimInfo(Event.InSimInfo e)
     {
       if (onInSimInfo != null) onInSimInfo(this, e);
     }
     /*** CameraPosition event ***/
     public event CameraPositionHandler onCameraPosition;
-    protected virtual void OnCameraPosition(LiveForSpeed.InSim.Garnelin.Event.CameraPosition e)
+    protected virtual void OnCameraPosition(Event.CameraPosition e)
     {
       if (onCameraPosition != null) onCameraPosition(this, e);
     }
     /*** Message event ***/
     public event MessageHandler onMessage;
-    protected virtual void OnMessage(LiveForSpeed.InSim.Garnelin.Event.Message e)
+    protected virtual void OnMessage(Event.Message e)
     {
       if (onMessage != null) onMessage(this, e);
     }
@@ -811,139 +811,139 @@ namespace LiveForSpeed.InSim.Garnelin
     }
     /*** VoteAction event ***/
     public event VoteActionHandler onVoteAction;
-    protected virtual void OnVoteAction(LiveForSpeed.InSim.Garnelin.Event.VoteAction e)
+    protected virtual void OnVoteAction(Event.VoteAction e)
     {
       if (onVoteAction != null) onVoteAction(this, e);
     }
     /*** RaceTime event ***/
     public event RaceTimeHandler onRaceTime;
-    protected virtual void OnRaceTime(LiveForSpeed.InSim.Garnelin.Event.RaceTime e)
+    protected virtual void OnRaceTime(Event.RaceTime e)
     {
       if (onRaceTime != null) onRaceTime(this, e);
     }
     /*** VoteNotify event ***/
     public event VoteNotifyHandler onVoteNotify;
-    protected virtual void OnVoteNotify(LiveForSpeed.InSim.Garnelin.Event.VoteNofify e)
+    protected virtual void OnVoteNotify(Event.VoteNofify e)
     {
       if (onVoteNotify != null) onVoteNotify(this, e);
     }
     /*** PlayerRename event ***/
     public event PlayerRenameHandler onPlayerRename;
-    protected virtual void OnPlayerRename(LiveForSpeed.InSim.Garnelin.Event.PlayerRename e)
+    protected virtual void OnPlayerRename(Event.PlayerRename e)
     {
       if (onPlayerRename != null) onPlayerRename(this, e);
     }
     /*** ButtonFunction event ***/
     public event ButtonFunctionHandler onButtonFunction;
-    protected virtual void OnButtonFunction(LiveForSpeed.InSim.Garnelin.Event.ButtonFunction e)
+    protected virtual void OnButtonFunction(Event.ButtonFunction e)
     {
       if (onButtonFunction != null) onButtonFunction(this, e);
     }
     /*** CarReset event ***/
     public event CarResetHandler onCarReset;
-    protected virtual void OnCarReset(LiveForSpeed.InSim.Garnelin.Event.CarReset e)
+    protected virtual void OnCarReset(Event.CarReset e)
     {
       if (onCarReset != null) onCarReset(this, e);
     }
     /*** ButtonClick event ***/
     public event ButtonClickHandler onButtonClick;
-    protected virtual void OnButtonClick(LiveForSpeed.InSim.Garnelin.Event.ButtonClick e)
+    protected virtual void OnButtonClick(Event.ButtonClick e)
     {
       if (onButtonClick != null) onButtonClick(this, e);
     }
     /*** ButtonType event ***/
     public event ButtonTypeHandler onButtonType;
-    protected virtual void OnButtonType(LiveForSpeed.InSim.Garnelin.Event.ButtonType e)
+    protected virtual void OnButtonType(Event.ButtonType e)
     {
       if (onButtonType != null) onButtonType(this, e);
     }
     /*** AutoXInfo event ***/
     public event AutoXInfoHandler onAutoXInfo;
-    protected virtual void OnAutoXInfo(LiveForSpeed.InSim.Garnelin.Event.AutoXInfo e)
+    protected virtual void OnAutoXInfo(Event.AutoXInfo e)
     {
       if (onAutoXInfo != null) onAutoXInfo(this, e);
     }
     /*** AutoXObject event ***/
     public event AutoXObjectHandler onAutoXObject;
-    protected virtual void OnAutoXObject(LiveForSpeed.InSim.Garnelin.Event.AutoXObject e)
+    protected virtual void OnAutoXObject(Event.AutoXObject e)
     {
       if (onAutoXObject != null) onAutoXObject(this, e);
     }
     /*** RaceReorder event ***/
     public event RaceReorderHandler onRaceReorder;
-    protected virtual void OnRaceReorder(LiveForSpeed.InSim.Garnelin.Event.RaceReorder e)
+    protected virtual void OnRaceReorder(Event.RaceReorder e)
     {
       if (onRaceReorder != null) onRaceReorder(this, e);
     }
     /*** RaceResults event ***/
     public event RaceResultsHandler onRaceResults;
-    protected virtual void OnRaceResults(LiveForSpeed.InSim.Garnelin.Event.RaceResults e)
+    protected virtual void OnRaceResults(Event.RaceResults e)
     {
       if (onRaceResults != null) onRaceResults(this, e);
     }
     /*** PlayerFinish event ***/
     public event PlayerFinishHandler onPlayerFinish;
-    protected virtual void OnPlayerFinish(LiveForSpeed.InSim.Garnelin.Event.PlayerFinish e)
+    protected virtual void OnPlayerFinish(Event.PlayerFinish e)
     {
       if (onPlayerFinish != null) onPlayerFinish(this, e);
     }
     /*** PlayerLap event ***/
     public event PlayerLapHandler onPlayerLap;
-    protected virtual void OnPlayerLap(LiveForSpeed.InSim.Garnelin.Event.PlayerLap e)
+    protected virtual void OnPlayerLap(Event.PlayerLap e)
     {
       if (onPlayerLap != null) onPlayerLap(this, e);
     }
     /*** PlayerSplit event ***/
     public event PlayerSplitHandler onPlayerSplit;
-    protected virtual void OnPlayerSplit(LiveForSpeed.InSim.Garnelin.Event.PlayerSplit e)
+    protected virtual void OnPlayerSplit(Event.PlayerSplit e)
     {
       if (onPlayerSplit != null) onPlayerSplit(this, e);
     }
     /*** PitStart event ***/
     public event PitStartHandler onPitStart;
-    protected virtual void OnPitStart(LiveForSpeed.InSim.Garnelin.Event.PitStart e)
+    protected virtual void OnPitStart(Event.PitStart e)
     {
       if (onPitStart != null) onPitStart(this, e);
     }
     /*** PitFinish event ***/
     public event PitFinishHandler onPitFinish;
-    protected virtual void OnPitFinish(LiveForSpeed.InSim.Garnelin.Event.PitFinish e)
+    protected virtual void OnPitFinish(Event.PitFinish e)
     {
       if (onPitFinish != null) onPitFinish(this, e);
     }
     /*** PitLane event ***/
     public event PitLaneHandler onPitLane;
-    protected virtual void OnPitLane(LiveForSpeed.InSim.Garnelin.Event.PitLane e)
+    protected virtual void OnPitLane(Event.PitLane e)
     {
       if (onPitLane != null) onPitLane(this, e);
     }
     /*** CameraChanged event ***/
     public event CameraChangedHandler onCameraChanged;
-    protected virtual void OnCameraChanged(LiveForSpeed.InSim.Garnelin.Event.CameraChanged e)
+    protected virtual void OnCameraChanged(Event.CameraChanged e)
     {
       if (onCameraChanged != null) onCameraChanged(this, e);
     }
     /*** PlayerPenalty event ***/
     public event PlayerPenaltyHandler onPlayerPenalty;
-    protected virtual void OnPlayerPenalty(LiveForSpeed.InSim.Garnelin.Event.PlayerPenalty e)
+    protected virtual void OnPlayerPenalty(Event.PlayerPenalty e)
     {
       if (onPlayerPenalty != null) onPlayerPenalty(this, e);
     }
     /*** CarRaceFlag event ***/
     public event CarRaceFlagHandler onCarRaceFlag;
-    protected virtual void OnCarRaceFlag(LiveForSpeed.InSim.Garnelin.Event.CarRaceFlag e)
+    protected virtual void OnCarRaceFlag(Event.CarRaceFlag e)
     {
       if (onCarRaceFlag != null) onCarRaceFlag(this, e);
     }
     /*** CarTakeOver event ***/
     public event CarTakeOverHandler onCarTakeOver;
-    protected virtual void OnCarTakeOver(LiveForSpeed.InSim.Garnelin.Event.CarTakeOver e)
+    protected virtual void OnCarTakeOver(Event.CarTakeOver e)
     {
       if (onCarTakeOver != null) onCarTakeOver(this, e);
     }
     /*** PlayerChanged event ***/
     public event PlayerChangedHandler onPlayerChanged;
-    protected virtual void OnPlayerChanged(LiveForSpeed.InSim.Garnelin.Event.PlayerChanged e)
+    protected virtual void OnPlayerChanged(Event.PlayerChanged e)
     {
       if (onPlayerChanged != null) onPlayerChanged(this, e);
     }
@@ -975,7 +975,7 @@ namespace LiveForSpeed.InSim.Garnelin
           switch ((Enums.ISP)pack[1])
           {
             case Enums.ISP.VER:
-              OnServerVersion(new LiveForSpeed.InSim.Garnelin.Event.ServerVersion(pack));
+              OnServerVersion(new Event.ServerVersion(pack));
               break;
 
             case Enums.ISP.TINY:
@@ -1014,10 +1014,10 @@ namespace LiveForSpeed.InSim.Garnelin
               switch ((Enums.SMALL)pack[3])
               {
                 case Enums.SMALL.VTA:
-                  OnVoteAction(new LiveForSpeed.InSim.Garnelin.Event.VoteAction(pack));
+                  OnVoteAction(new Event.VoteAction(pack));
                   break;
                 case Enums.SMALL.RTP:
-                  OnRaceTime(new LiveForSpeed.InSim.Garnelin.Event.RaceTime(pack));
+                  OnRaceTime(new Event.RaceTime(pack));
                   break;
                 default:
                   Console.WriteLine("Unknown SMALL packet...");
@@ -1028,139 +1028,139 @@ namespace LiveForSpeed.InSim.Garnelin
               break;
 
             case Enums.ISP.STA:
-              OnServerState(new LiveForSpeed.InSim.Garnelin.Event.ServerState(pack));
+              OnServerState(new Event.ServerState(pack));
               break;
 
             case Enums.ISP.CPP:
-              OnCameraPosition(new LiveForSpeed.InSim.Garnelin.Event.CameraPosition(pack));
+              OnCameraPosition(new Event.CameraPosition(pack));
               break;
 
             case Enums.ISP.ISM:
-              OnMultiInfo(new LiveForSpeed.InSim.Garnelin.Event.MultiInfo(pack));
+              OnMultiInfo(new Event.MultiInfo(pack));
               break;
 
             case Enums.ISP.MSO:
-              OnMessage(new LiveForSpeed.InSim.Garnelin.Event.Message(pack));
+              OnMessage(new Event.Message(pack));
               break;
 
             case Enums.ISP.III:
-              OnInSimInfo(new LiveForSpeed.InSim.Garnelin.Event.InSimInfo(pack));
+              OnInSimInfo(new Event.InSimInfo(pack));
               break;
 
             case Enums.ISP.VTN:
-              OnVoteNotify(new LiveForSpeed.InSim.Garnelin.Event.VoteNofify(pack));
+              OnVoteNotify(new Event.VoteNofify(pack));
               break;
 
             case Enums.ISP.RST:
-              OnRaceStart(new LiveForSpeed.InSim.Garnelin.Event.RaceStart(pack));
+              OnRaceStart(new Event.RaceStart(pack));
               break;
 
             case Enums.ISP.NCN:
-              OnNewConnection(new LiveForSpeed.InSim.Garnelin.Event.NewConnection(pack));
+              OnNewConnection(new Event.NewConnection(pack));
               break;
 
             case Enums.ISP.CNL:
-              OnConnectionLeave(new LiveForSpeed.InSim.Garnelin.Event.ConnectionLeave(pack));
+              OnConnectionLeave(new Event.ConnectionLeave(pack));
               break;
 
             case Enums.ISP.CPR:
-              OnPlayerRename(new LiveForSpeed.InSim.Garnelin.Event.PlayerRename(pack));
+              OnPlayerRename(new Event.PlayerRename(pack));
               break;
 
             case Enums.ISP.NPL:
-              OnNewPlayer(new LiveForSpeed.InSim.Garnelin.Event.NewPlayer(pack));
+              OnNewPlayer(new Event.NewPlayer(pack));
               break;
 
             case Enums.ISP.PLP:
-              OnPlayerPits(new LiveForSpeed.InSim.Garnelin.Event.PlayerPits(pack));
+              OnPlayerPits(new Event.PlayerPits(pack));
               break;
 
             case Enums.ISP.PLL:
-              OnPlayerLeave(new LiveForSpeed.InSim.Garnelin.Event.PlayerLeave(pack));
+              OnPlayerLeave(new Event.PlayerLeave(pack));
               break;
 
             case Enums.ISP.LAP:
-              OnPlayerLap(new LiveForSpeed.InSim.Garnelin.Event.PlayerLap(pack));
+              OnPlayerLap(new Event.PlayerLap(pack));
               break;
 
             case Enums.ISP.SPX:
-              OnPlayerSplit(new LiveForSpeed.InSim.Garnelin.Event.PlayerSplit(pack));
+              OnPlayerSplit(new Event.PlayerSplit(pack));
               break;
 
             case Enums.ISP.PIT:
-              OnPitStart(new LiveForSpeed.InSim.Garnelin.Event.PitStart(pack));
+              OnPitStart(new Event.PitStart(pack));
               break;
 
             case Enums.ISP.PSF:
-              OnPitFinish(new LiveForSpeed.InSim.Garnelin.Event.PitFinish(pack));
+              OnPitFinish(new Event.PitFinish(pack));
               break;
 
             case Enums.ISP.PLA:
-              OnPitLane(new LiveForSpeed.InSim.Garnelin.Event.PitLane(pack));
+              OnPitLane(new Event.PitLane(pack));
               break;
 
             case Enums.ISP.CCH:
-              OnCameraChanged(new LiveForSpeed.InSim.Garnelin.Event.CameraChanged(pack));
+              OnCameraChanged(new Event.CameraChanged(pack));
               break;
 
             case Enums.ISP.PEN:
-              OnPlayerPenalty(new LiveForSpeed.InSim.Garnelin.Event.PlayerPenalty(pack));
+              OnPlayerPenalty(new Event.PlayerPenalty(pack));
               break;
 
             case Enums.ISP.TOC:
-              OnCarTakeOver(new LiveForSpeed.InSim.Garnelin.Event.CarTakeOver(pack));
+              OnCarTakeOver(new Event.CarTakeOver(pack));
               break;
 
             case Enums.ISP.FLG:
-              OnCarRaceFlag(new LiveForSpeed.InSim.Garnelin.Event.CarRaceFlag(pack));
+              OnCarRaceFlag(new Event.CarRaceFlag(pack));
               break;
 
             case Enums.ISP.PFL:
-              OnPlayerChanged(new LiveForSpeed.InSim.Garnelin.Event.PlayerChanged(pack));
+              OnPlayerChanged(new Event.PlayerChanged(pack));
               break;
 
             case Enums.ISP.FIN:
-              OnPlayerFinish(new LiveForSpeed.InSim.Garnelin.Event.PlayerFinish(pack));
+              OnPlayerFinish(new Event.PlayerFinish(pack));
               break;
 
             case Enums.ISP.RES:
-              OnRaceResults(new LiveForSpeed.InSim.Garnelin.Event.RaceResults(pack));
+              OnRaceResults(new Event.RaceResults(pack));
               break;
 
             case Enums.ISP.REO:
-              OnRaceReorder(new LiveForSpeed.InSim.Garnelin.Event.RaceReorder(pack));
+              OnRaceReorder(new Event.RaceReorder(pack));
               break;
 
             case Enums.ISP.NLP:
-              OnNodeLap(new LiveForSpeed.InSim.Garnelin.Event.NodeLap(pack));
+              OnNodeLap(new Event.NodeLap(pack));
               break;
 
             case Enums.ISP.MCI:
-              OnMultiCar(new LiveForSpeed.InSim.Garnelin.Event.MultiCar(pack));
+              OnMultiCar(new Event.MultiCar(pack));
               break;
 
             case Enums.ISP.CRS:
-              OnCarReset(new LiveForSpeed.InSim.Garnelin.Event.CarReset(pack));
+              OnCarReset(new Event.CarReset(pack));
               break;
 
             case Enums.ISP.BFN:
-              OnButtonFunction(new LiveForSpeed.InSim.Garnelin.Event.ButtonFunction(pack));
+              OnButtonFunction(new Event.ButtonFunction(pack));
               break;
 
             case Enums.ISP.AXI:
-              OnAutoXInfo(new LiveForSpeed.InSim.Garnelin.Event.AutoXInfo(pack));
+              OnAutoXInfo(new Event.AutoXInfo(pack));
               break;
 
             case Enums.ISP.AXO:
-              OnAutoXObject(new LiveForSpeed.InSim.Garnelin.Event.AutoXObject(pack));
+              OnAutoXObject(new Event.AutoXObject(pack));
               break;
 
             case Enums.ISP.BTC:
-              OnButtonClick(new LiveForSpeed.InSim.Garnelin.Event.ButtonClick(pack));
+              OnButtonClick(new Event.ButtonClick(pack));
               break;
 
             case Enums.ISP.BTT:
-              OnButtonType(new LiveForSpeed.InSim.Garnelin.Event.ButtonType(pack));
+              OnButtonType(new Event.ButtonType(pack));
               break;
 
             default:
@@ -1200,19 +1200,19 @@ namespace LiveForSpeed.InSim.Garnelin
 
           if (pack[1] == (byte)Enums.ISP.MCI && pack[3] == (byte)((pack.Length - 4) / 28))
           {
-            OnMultiCar(new LiveForSpeed.InSim.Garnelin.Event.MultiCar(pack));
+            OnMultiCar(new Event.MultiCar(pack));
           }
           else if (pack[1] == (byte)Enums.ISP.NLP && pack[3] == (byte)((pack.Length - 4) / 6))
           {
-            OnNodeLap(new LiveForSpeed.InSim.Garnelin.Event.NodeLap(pack));
+            OnNodeLap(new Event.NodeLap(pack));
           }
           else if (pack.Length == 64 || pack.Length == 68)
           {
-            OnOutSimData(new LiveForSpeed.InSim.Garnelin.Event.OutSimData(pack));
+            OnOutSimData(new Event.OutSimData(pack));
           }
           else if (pack.Length == 92 || pack.Length == 96)
           {
-            OnOutGaugeData(new LiveForSpeed.InSim.Garnelin.Event.OutGaugeData(pack));
+            OnOutGaugeData(new Event.OutGaugeData(pack));
           }
           else
           {
@@ -1711,13 +1711,13 @@ namespace LiveForSpeed.InSim.Garnelin
     #region OutGauge event
     /*** OutGaugeData event ***/
     public event OutGaugeDataHandler onOutGaugeData;
-    protected virtual void OnOutGaugeData(LiveForSpeed.InSim.Garnelin.Event.OutGaugeData e)
+    protected virtual void OnOutGaugeData(Event.OutGaugeData e)
     {
       if (onOutGaugeData != null) onOutGaugeData(this, e);
     }
     /*** OutSimData event ***/
     public event OutSimDataHandler onOutSimData;
-    protected virtual void OnOutSimData(LiveForSpeed.InSim.Garnelin.Event.OutSimData e)
+    protected virtual void OnOutSimData(Event.OutSimData e)
     {
       if (this.onOutSimData != null) onOutSimData(this, e);
     }
