@@ -301,10 +301,10 @@ namespace LiveForSpeed.InSim.Garnelin
             udp.Bind(udo);
           }
 
-          connFlags = (UInt16)((hostLocal ? 4 : 0)
-            | (keepColours ? 8 : 0)
-            | (sendNodeLap ? 16 : 0)
-            | (sendMultiCar ? 32 : 0));
+          connFlags = (UInt16)((hostLocal ? Enums.HOST_INIT.IS_LOCAL_GUEST : 0)
+            | (keepColours ? Enums.HOST_INIT.KEEP_COLOURS : 0)
+            | (sendNodeLap ? Enums.HOST_INIT.SEND_NODELAP : 0)
+            | (sendMultiCar ? Enums.HOST_INIT.SEND_MULTICAR : 0));
           connPrefix = (Byte)prefixChar;
           connInterval = updateInterval;
           connPass = Strings.GetBytes(adminPass);
@@ -486,7 +486,7 @@ namespace LiveForSpeed.InSim.Garnelin
     /// Enqueue packet for sending via TCP
     /// </summary>
     /// <param name="pack">InSim packet</param>
-    /// <returns>Packet type</returns>
+    /// <returns>Request ID (ReqI) of the packet</returns>
     private byte PacketEnqueue(Byte[] pack)
     {
       lock (packs)
@@ -582,7 +582,7 @@ namespace LiveForSpeed.InSim.Garnelin
         if (e is SocketException)
         {
           SocketException s = e as SocketException;
-          if (s.ErrorCode == 10060 || s.ErrorCode == 10035)
+          if (s.ErrorCode == (int)SocketError.TimedOut || s.ErrorCode == (int)SocketError.WouldBlock)
           {
             // Operation timed out or would block
             tcp.Blocking = true;
@@ -622,7 +622,7 @@ namespace LiveForSpeed.InSim.Garnelin
         if (e is SocketException)
         {
           SocketException s = e as SocketException;
-          if (s.ErrorCode == 10060 || s.ErrorCode == 10035)
+          if (s.ErrorCode == (int)SocketError.TimedOut || s.ErrorCode == (int)SocketError.WouldBlock)
           {
             // Operation timed out or would block
             udp.Blocking = true;
@@ -1239,7 +1239,7 @@ namespace LiveForSpeed.InSim.Garnelin
       string adminPass,
       string insimName)
     {
-      return PacketEnqueue(Encoder.IS_ISI(0, 40, 33, 100, Strings.GetBytes(adminPass), Strings.GetBytes(insimName)));
+      return PacketEnqueue(Encoder.IS_ISI(0, (UInt16)(Enums.HOST_INIT.KEEP_COLOURS | Enums.HOST_INIT.SEND_MULTICAR), 33, 100, Strings.GetBytes(adminPass), Strings.GetBytes(insimName)));
     }
     /// <summary>
     /// Initialise InSim with custom settings
@@ -1412,7 +1412,7 @@ namespace LiveForSpeed.InSim.Garnelin
       return PacketEnqueue(Encoder.IS_CPP(pos,
         (UInt16)(cam.Heading * 32768f / 180f), (UInt16)(cam.Pitch * 32768f / 180f), (UInt16)(cam.Roll * 32768f / 180f),
         cam.ViewedPlayerID, (Byte)cam.CameraView, cam.FieldOfVision, (UInt16)cam.MoveTime.TotalMilliseconds,
-        (UInt16)((cam.InShiftUMode ? 8 : 0) | (cam.InShiftUHigh ? 16 : 0) | (cam.InShiftUFollow ? 32 : 0) | (cam.OverridingView ? 8192 : 0))));
+        (UInt16)((cam.InShiftUMode ? Enums.CAM_STATE.SHIFTU_NORMAL : 0) | (cam.InShiftUHigh ? Enums.CAM_STATE.SHIFTU_HIGH : 0) | (cam.InShiftUFollow ? Enums.CAM_STATE.SHIFTU_FOLLOW : 0) | (cam.OverridingView ? Enums.CAM_STATE.VIEW_OVERRIDE : 0))));
     }
 
     /// <summary>
@@ -1466,42 +1466,42 @@ namespace LiveForSpeed.InSim.Garnelin
     /// </summary>
     public byte ButtonsClear(Byte connectionID)
     {
-      return PacketEnqueue(Encoder.IS_BFN(1, connectionID, 0));
+      return PacketEnqueue(Encoder.IS_BFN((Byte)Enums.BTN_FUNC.CLEAR_BUTTONS, connectionID, 0));
     }
     /// <summary>
     /// Remove all buttons created by this connection
     /// </summary>
     public byte ButtonsClear(bool allConnections)
     {
-      return PacketEnqueue(Encoder.IS_BFN(1, (Byte)(allConnections ? 255 : 0), 0));
+      return PacketEnqueue(Encoder.IS_BFN((Byte)Enums.BTN_FUNC.CLEAR_BUTTONS, (Byte)(allConnections ? 255 : 0), 0));
     }
     /// <summary>
     /// Remove a specified button
     /// </summary>
     public byte ButtonDelete(Byte connectionID, Byte clickID)
     {
-      return PacketEnqueue(Encoder.IS_BFN(0, connectionID, clickID));
+      return PacketEnqueue(Encoder.IS_BFN((Byte)Enums.BTN_FUNC.DELETE_BUTTON, connectionID, clickID));
     }
     /// <summary>
     /// Remove a specified button
     /// </summary>
     public byte ButtonDelete(bool allConnections, Byte clickID)
     {
-      return PacketEnqueue(Encoder.IS_BFN(0, (Byte)(allConnections ? 255 : 0), clickID));
+      return PacketEnqueue(Encoder.IS_BFN((Byte)Enums.BTN_FUNC.DELETE_BUTTON, (Byte)(allConnections ? 255 : 0), clickID));
     }
     /// <summary>
     /// Remove a specified button
     /// </summary>
     public byte ButtonDelete(Byte connectionID, Button btn)
     {
-      return PacketEnqueue(Encoder.IS_BFN(0, connectionID, btn.ClickID));
+      return PacketEnqueue(Encoder.IS_BFN((Byte)Enums.BTN_FUNC.DELETE_BUTTON, connectionID, btn.ClickID));
     }
     /// <summary>
     /// Remove a specified button
     /// </summary>
     public byte ButtonDelete(bool allConnections, Button btn)
     {
-      return PacketEnqueue(Encoder.IS_BFN(0, (Byte)(allConnections ? 255 : 0), btn.ClickID));
+      return PacketEnqueue(Encoder.IS_BFN((Byte)Enums.BTN_FUNC.DELETE_BUTTON, (Byte)(allConnections ? 255 : 0), btn.ClickID));
     }
 
     /// <summary>
@@ -1532,7 +1532,7 @@ namespace LiveForSpeed.InSim.Garnelin
       
       return PacketEnqueue(Encoder.IS_BTN(connectionID, btn.ClickID,
         (Byte)(btn.AlwaysVisible ? 128 : 0),
-        (Byte)((int)btn.TextColour + (int)btn.TextAlignment + (int)btn.BackColour + (btn.Clickable ? 8 : 0)),
+        (Byte)((int)btn.TextColour + (int)btn.TextAlignment + (int)btn.BackColour + (btn.Clickable ? (int)Enums.BTN_STYLE.CAN_CLICK : 0)),
         (Byte)(btn.NumChars + (btn.Initialize ? 128 : 0)),
         (Byte)btn.Left, (Byte)btn.Top, (Byte)btn.Width, (Byte)btn.Height, text));
     }
