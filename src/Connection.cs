@@ -109,7 +109,7 @@ namespace LiveForSpeed.InSim.Garnelin
     /// <summary>
     /// TCP connection endpoint
     /// </summary>
-    private EndPoint tco;
+    private EndPoint tcpEnd;
     /// <summary>
     /// TCP connection packet reading thread
     /// </summary>
@@ -121,7 +121,7 @@ namespace LiveForSpeed.InSim.Garnelin
     /// <summary>
     /// UDP connection endpoint
     /// </summary>
-    private EndPoint udo;
+    private EndPoint udpEnd;
     /// <summary>
     /// UDP connection packet reading thread
     /// </summary>
@@ -283,22 +283,22 @@ namespace LiveForSpeed.InSim.Garnelin
         {
           this.connHost = hostName;
           this.connTcpPort = hostPort;
-          tco = new IPEndPoint(IPAddress.Parse(connHost), connTcpPort);
+          tcpEnd = new IPEndPoint(IPAddress.Parse(connHost), connTcpPort);
           tcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
           tcp.ReceiveTimeout = 2000;
           tcp.Blocking = true;
 
-          tcp.Connect(tco);
+          tcp.Connect(tcpEnd);
 
           this.connUdpPort = udpPort;
           if (udpPort > 0)
           {
-            udo = new IPEndPoint(IPAddress.Any, connUdpPort);
+            udpEnd = new IPEndPoint(IPAddress.Any, connUdpPort);
             udp = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             udp.ReceiveTimeout = 2000;
             udp.Blocking = true;
 
-            udp.Bind(udo);
+            udp.Bind(udpEnd);
           }
 
           connFlags = (UInt16)((hostLocal ? Enums.HOST_INIT.IS_LOCAL_GUEST : 0)
@@ -449,21 +449,21 @@ namespace LiveForSpeed.InSim.Garnelin
           {
             packs.Clear();
 
-            tco = new IPEndPoint(IPAddress.Parse(connHost), connTcpPort);
+            tcpEnd = new IPEndPoint(IPAddress.Parse(connHost), connTcpPort);
             tcp.Close();
             tcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             tcp.ReceiveTimeout = 1000;
             tcp.Blocking = true;
-            tcp.Connect(tco);
+            tcp.Connect(tcpEnd);
 
             if (connUdpPort > 0)
             {
-              udo = new IPEndPoint(IPAddress.Any, connUdpPort);
+              udpEnd = new IPEndPoint(IPAddress.Any, connUdpPort);
               udp.Close();
               udp = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
               udp.ReceiveTimeout = 1000;
               udp.Blocking = true;
-              udp.Bind(udo);
+              udp.Bind(udpEnd);
             }
 
             tcp.Send(Encoder.IS_ISI(connUdpPort, connFlags, connPrefix, connInterval, connPass, connName));
@@ -1511,23 +1511,23 @@ namespace LiveForSpeed.InSim.Garnelin
     {
       // prepare text
       Byte[] text;
-      Byte[] llbtn = Strings.GetBytes(btn.Text);
+      Byte[] textBytes = Strings.GetBytes(btn.Text);
 
       if (String.IsNullOrEmpty(btn.Caption))
       {
-        text = new Byte[Math.Min(240, llbtn.Length)];
-        Array.Copy(llbtn, 0, text, 0, Math.Min(llbtn.Length, text.Length));
+        text = new Byte[Math.Min(240, textBytes.Length)];
+        Array.Copy(textBytes, 0, text, 0, Math.Min(textBytes.Length, text.Length));
       }
       else
       {
-        Byte[] llcaption = Strings.GetBytes(btn.Caption);
-        text = new Byte[Math.Min(240, llcaption.Length + llbtn.Length + 2)];
+        Byte[] captionBytes = Strings.GetBytes(btn.Caption);
+        text = new Byte[Math.Min(240, captionBytes.Length + textBytes.Length + 2)];
         
         text[0] = 0; // flag for start of 'caption'
 
-        Array.Copy(llcaption, 0, text, 1, Math.Min(llcaption.Length, text.Length - 2));
-        text[Math.Min(llcaption.Length, text.Length - 2) + 1] = 0; // flag for start of 'text'
-        Array.Copy(llbtn, 0, text, Math.Min(llcaption.Length, text.Length - 2) + 2, Math.Min(llbtn.Length, text.Length - Math.Min(llcaption.Length, text.Length - 2) - 2));
+        Array.Copy(captionBytes, 0, text, 1, Math.Min(captionBytes.Length, text.Length - 2));
+        text[Math.Min(captionBytes.Length, text.Length - 2) + 1] = 0; // flag for start of 'text'
+        Array.Copy(textBytes, 0, text, Math.Min(captionBytes.Length, text.Length - 2) + 2, Math.Min(textBytes.Length, text.Length - Math.Min(captionBytes.Length, text.Length - 2) - 2));
       }
       
       return PacketEnqueue(Encoder.IS_BTN(connectionID, btn.ClickID,
