@@ -320,7 +320,7 @@ namespace LiveForSpeed.InSim.Garnelin
             part = tcp.Receive(recv, size, recv[0] - size, SocketFlags.None);
           if (size == 20)
           {
-            System.Array.Resize(ref recv, size);
+            Array.Resize(ref recv, size);
 
             this.isActive = true;
             this.isError = false;
@@ -472,7 +472,7 @@ namespace LiveForSpeed.InSim.Garnelin
           OnGarnelinMessage("Reconnect succeeded...");
           numErrors = 0;
 
-          OnConnectionRenew((DateTime.Now - renew));
+          OnConnectionRenew(DateTime.Now - renew);
 
           isError = false;
         }

@@ -709,7 +709,7 @@ namespace LiveForSpeed.InSim.Garnelin {
                 // The count is capped at the number of whole 6-byte records the packet holds. A
                 // 100-byte packet allows (100 - 4) / 6 = 16 records, so a header claiming 20
                 // yields 16. A shorter claim wins when it is smaller.
-                NumP    = Math.Min((int)Decoder.GetByte(packet, 3), (packet.Length - 4) / 6);
+                NumP    = Math.Min(Decoder.GetByte(packet, 3), (packet.Length - 4) / 6);
                 // Info holds exactly NumP records, packed with no padding. Record i starts at i *
                 // 6.
                 Info    = new Byte[(NumP * 6)];
@@ -728,7 +728,7 @@ namespace LiveForSpeed.InSim.Garnelin {
                 // This uses the same capping as IS_NLP with 28-byte records. An 88-byte packet
                 // fits (88 - 4) / 28 = 3 cars, so a header claiming 8 yields 3. Trailing bytes
                 // that do not make a whole record are dropped.
-                NumC    = Math.Min((int)Decoder.GetByte(packet, 3), (packet.Length - 4) / 28);
+                NumC    = Math.Min(Decoder.GetByte(packet, 3), (packet.Length - 4) / 28);
                 // Car i's record starts at i * 28 in Info, not in the packet, because the 4-byte
                 // header is already stripped.
                 Info    = new Byte[(NumC * 28)];

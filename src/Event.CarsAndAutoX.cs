@@ -37,15 +37,15 @@ namespace LiveForSpeed.InSim.Garnelin
 					CompCars[i].CarInfo = new CarInfo((Enums.CAR_STATE)Decoder.GetByte(data.Info, i * 28 + 6));
 					CompCars[i].Location = new Vector(Decoder.GetInt(data.Info, i * 28 + 8), Decoder.GetInt(data.Info, i * 28 + 12), Decoder.GetInt(data.Info, i * 28 + 16));
 					// Speed scaling: 32768 raw maps to 100, so 16384 gives 50.
-					CompCars[i].Speed = (float)Decoder.GetWord(data.Info, i * 28 + 20) * 100f / 32768f;
+					CompCars[i].Speed = Decoder.GetWord(data.Info, i * 28 + 20) * 100f / 32768f;
 					// Direction and heading use the same scale as camera angles: 32768 raw equals
 					// 180 degrees.
-					CompCars[i].Direction = (float)Decoder.GetWord(data.Info, i * 28 + 22) * 180f / 32768f;
-					CompCars[i].Heading = (float)Decoder.GetWord(data.Info, i * 28 + 24) * 180f / 32768f;
+					CompCars[i].Direction = Decoder.GetWord(data.Info, i * 28 + 22) * 180f / 32768f;
+					CompCars[i].Heading = Decoder.GetWord(data.Info, i * 28 + 24) * 180f / 32768f;
 					// Angular velocity is signed and scaled so 16384 raw equals 360; for example
 					// -8192 gives -180.
-					CompCars[i].AngularVelocity = (float)Decoder.GetShort(data.Info, i * 28 + 26) * 360f / 16384f;
-				};
+					CompCars[i].AngularVelocity = Decoder.GetShort(data.Info, i * 28 + 26) * 360f / 16384f;
+				}
 			}
 		}
 		public struct CarReset

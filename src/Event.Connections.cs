@@ -31,11 +31,11 @@ namespace LiveForSpeed.InSim.Garnelin
 				NickName = Strings.GetString(data.PName);
 				// Only the value 1 counts as admin; any other byte, including 2 or more, reads as
 				// false.
-				IsAdmin = data.Admin == 1 ? true : false;
+				IsAdmin = data.Admin == 1;
 				NumConnections = data.Total;
 				// Exact match on 4, not a bit test, so a flags byte with 4 plus any other bit set
 				// reads as not remote.
-				IsRemote = data.Flags == 4 ? true : false;
+				IsRemote = data.Flags == 4;
 			}
 		}
 		public struct ConnectionLeave

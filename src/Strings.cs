@@ -312,10 +312,9 @@ namespace LiveForSpeed.InSim.Garnelin
 		public static string RawToUTF( string raw )
 		{
 			byte[] asbyte = Strings.GetRawBytes( raw );
-			string utf = Strings.GetString( asbyte );
 
 			// The result is trimmed, so leading and trailing whitespace from the game is dropped.
-			return utf.Trim();
+			return Strings.GetString( asbyte ).Trim();
 		}
 	
 		///	<summary>
@@ -328,9 +327,8 @@ namespace LiveForSpeed.InSim.Garnelin
 			// The input is trimmed before encoding. The bytes are then widened one to one into
 			// chars so the result can travel as a string.
 			byte[] asbyte = Strings.GetBytes( utf.Trim() );
-			string raw = Strings.GetRawString( asbyte );
 
-			return raw;
+			return Strings.GetRawString( asbyte );
 		}
 
 		///	<summary>
